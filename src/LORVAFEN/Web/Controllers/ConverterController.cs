@@ -50,6 +50,7 @@ namespace LORVAFEN.Web.Controllers
         }
 
         [HttpPost]
+        [ValidateInput(false)]
         public ActionResult ModelToTable(CoverterModel model)
         {
             // No ModelState check here; GetTable reports empty input through Message instead.

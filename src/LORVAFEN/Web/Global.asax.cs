@@ -1,0 +1,15 @@
+namespace LORVAFEN.Web
+{
+    using System.Web;
+    using System.Web.Mvc;
+    using System.Web.Routing;
+
+    public class MvcApplication : HttpApplication
+    {
+        protected void Application_Start()
+        {
+            FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);
+            RouteConfig.RegisterRoutes(RouteTable.Routes);
+        }
+    }
+}

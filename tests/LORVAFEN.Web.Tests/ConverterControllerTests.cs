@@ -70,6 +70,15 @@ namespace LORVAFEN.Web.Tests
         }
 
         [Fact]
+        public void ModelToTableTakesTheTableNameFromTableAttributeThenFromTheClass()
+        {
+            string property = "{\n[Key]\npublic Guid Id { get; set; }\n}";
+
+            Assert.StartsWith("CREATE TABLE Orders" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "[Table(\"Orders\")]\npublic class Order\n" + property }).Output);
+            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "public class Order : EntityBase\n" + property }).Output);
+        }
+
+        [Fact]
         public void ModelToTableAsksForInputWhenEmpty()
         {
             CoverterModel model = Post((c, m) => c.ModelToTable(m), new CoverterModel());

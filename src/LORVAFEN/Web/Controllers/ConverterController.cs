@@ -449,11 +449,11 @@ namespace LORVAFEN.Web.Controllers
                         else
                         {
                             tindex = lstr.IndexOf("class");
-                            if (tindex >= 0)
+                            if (tindex >= 0 && string.IsNullOrEmpty(tablename))
                             {
-                                // Taken from the whitespace-free line, so "public class Order :
-                                // Base" yields "Order:Base".
-                                string temp = lstr1.Split(new string[] { "class" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                                // Taken from the spaced line, so "public class Order : Base"
+                                // yields "Order".
+                                string temp = lstr.Split(new string[] { "class" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                                 tablename = temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[0];
                             }
                         }

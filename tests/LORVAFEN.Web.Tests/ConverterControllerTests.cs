@@ -20,7 +20,7 @@ namespace LORVAFEN.Web.Tests
         [Fact]
         public void TableToModelWritesTheAnnotationsThatTheFlagsAskFor()
         {
-            string rows = "Id\tint\tUnchecked\r\nFirstName\tnvarchar(50)\tChecked\r\n";
+            string rows = "Id\tint\tUnchecked\r\n\r\nFirstName\tnvarchar(50)\tChecked\r\n";
             CoverterModel model = new CoverterModel { Input = rows, DisplayAttribute = true, RequiredAttribute = true, StringLengthAttribute = true, WithNewLine = true };
 
             Assert.Equal(
@@ -59,12 +59,12 @@ namespace LORVAFEN.Web.Tests
         {
             string entity = "public class Customer\r\n{\r\n    // Key\r\n    [Key]\r\n    public int Id { get; set; }\r\n"
                 + "    [Required(ErrorMessage = \"Required\")]\r\n    [StringLength(50)]\r\n    public string Name { get; set; }\r\n"
-                + "    [MaxLength(LongName)]\r\n    public string Note { get; set; }\r\n    public DateTime? Born { get; set; }\r\n"
+                + "    [Required]\r\n    public string Code { get; set; }\r\n    [MaxLength(LongName)]\r\n    public string Note { get; set; }\r\n    public DateTime? Born { get; set; }\r\n"
                 + "    public virtual ICollection<Order> Orders { get; set; }\r\n}\r\n";
 
             Assert.Equal(
                 "CREATE TABLE Customer" + NL + "( " + NL + "   Id int not null IDENTITY(1,1) PRIMARY KEY," + NL + "   Name nvarchar(50) not null," + NL
-                + "   Note nvarchar(MAX)," + NL + "   Born datetime," + NL + ")",
+                + "   Code nvarchar(MAX) not null," + NL + "   Note nvarchar(MAX)," + NL + "   Born datetime," + NL + ")",
                 Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = entity, DisplayAttribute = true }).Output);
             Assert.Contains("   Name varchar(50) not null," + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = entity }).Output);
         }
@@ -76,6 +76,7 @@ namespace LORVAFEN.Web.Tests
 
             Assert.StartsWith("CREATE TABLE Orders" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "[Table(\"Orders\")]\npublic class Order\n" + property }).Output);
             Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "public class Order : EntityBase\n" + property }).Output);
+            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "public class Order: EntityBase\n" + property }).Output);
         }
 
         [Fact]

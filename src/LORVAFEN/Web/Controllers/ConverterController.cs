@@ -165,7 +165,7 @@ namespace LORVAFEN.Web.Controllers
                     }
                     
                     int reindex = lstr1.IndexOf("[Required(");
-                    if (reindex >= 0)
+                    if (reindex >= 0 || lstr1.IndexOf("[Required]") >= 0)
                     {
                         isRequired = true;
                         continue;
@@ -452,9 +452,9 @@ namespace LORVAFEN.Web.Controllers
                             if (tindex >= 0 && string.IsNullOrEmpty(tablename))
                             {
                                 // Taken from the spaced line, so "public class Order : Base"
-                                // yields "Order".
+                                // and "public class Order: Base" yield "Order".
                                 string temp = lstr.Split(new string[] { "class" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
-                                tablename = temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                tablename = temp.Split(new string[] { " ", ":" }, StringSplitOptions.RemoveEmptyEntries)[0];
                             }
                         }
                     }
@@ -520,10 +520,15 @@ namespace LORVAFEN.Web.Controllers
                 {
                     if (!string.IsNullOrEmpty(cs))
                     {
-                        // Each row needs at least three tab-separated cells; a shorter row throws
-                        // and the outer catch ends the whole conversion, keeping rows done so far.
+                        // Each row needs at least three tab-separated cells; a shorter row, such
+                        // as a blank line, is skipped.
                         string[] words = cs.Split('\t');
-                        txt = txt + "public ";
+                        if (words.Length < 3)
+                        {
+                            continue;
+                        }
+
+                        txt = "public ";
                         string word = words[1];
                         if (!string.IsNullOrEmpty(word))
                         {

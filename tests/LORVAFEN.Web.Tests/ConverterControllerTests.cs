@@ -12,16 +12,16 @@ namespace LORVAFEN.Web.Tests
     {
         private static readonly string NL = Environment.NewLine;
 
-        private static CoverterModel Post(Func<ConverterController, CoverterModel, ActionResult> action, CoverterModel model)
+        private static ConverterModel Post(Func<ConverterController, ConverterModel, ActionResult> action, ConverterModel model)
         {
-            return (CoverterModel)((ViewResult)action(new ConverterController(), model)).Model;
+            return (ConverterModel)((ViewResult)action(new ConverterController(), model)).Model;
         }
 
         [Fact]
         public void TableToModelWritesTheAnnotationsThatTheFlagsAskFor()
         {
             string rows = "Id\tint\tUnchecked\r\n\r\nFirstName\tnvarchar(50)\tChecked\r\n";
-            CoverterModel model = new CoverterModel { Input = rows, DisplayAttribute = true, RequiredAttribute = true, StringLengthAttribute = true, WithNewLine = true };
+            ConverterModel model = new ConverterModel { Input = rows, DisplayAttribute = true, RequiredAttribute = true, StringLengthAttribute = true, WithNewLine = true };
 
             Assert.Equal(
                 "[Display(Name = \"Id\")]" + NL + "[Required(ErrorMessage = \"{0} is Required\")]" + NL + "public int Id { get; set; }" + NL + NL
@@ -33,7 +33,7 @@ namespace LORVAFEN.Web.Tests
         public void TableToModelWithFlagsOffKeepsRequiredAndMakesNullableTypes()
         {
             string rows = "Name\tvarchar(20)\tUnchecked\nAge\tint\tChecked\nNote\tnvarchar(MAX)\tChecked\nShort\tint\n";
-            CoverterModel model = new CoverterModel { Input = rows, StringLengthAttribute = true };
+            ConverterModel model = new ConverterModel { Input = rows, StringLengthAttribute = true };
 
             Assert.Equal(
                 "[Required(ErrorMessage = \"Required\")]" + NL + "[StringLength(20, ErrorMessage = \"Maximum length is {1}\")]" + NL + "public string Name { get; set; }" + NL
@@ -47,7 +47,7 @@ namespace LORVAFEN.Web.Tests
             ConverterController controller = new ConverterController();
             controller.ModelState.AddModelError("Input", "Table Coloumn is Required");
 
-            CoverterModel model = (CoverterModel)((ViewResult)controller.TableToModel(new CoverterModel { Input = " ", DisplayAttribute = true })).Model;
+            ConverterModel model = (ConverterModel)((ViewResult)controller.TableToModel(new ConverterModel { Input = " ", DisplayAttribute = true })).Model;
 
             Assert.Null(model.Input);
             Assert.Null(model.Output);
@@ -65,8 +65,8 @@ namespace LORVAFEN.Web.Tests
             Assert.Equal(
                 "CREATE TABLE Customer" + NL + "( " + NL + "   Id int not null IDENTITY(1,1) PRIMARY KEY," + NL + "   Name nvarchar(50) not null," + NL
                 + "   Code nvarchar(MAX) not null," + NL + "   Note nvarchar(MAX)," + NL + "   Born datetime," + NL + ")",
-                Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = entity, DisplayAttribute = true }).Output);
-            Assert.Contains("   Name varchar(50) not null," + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = entity }).Output);
+                Post((c, m) => c.ModelToTable(m), new ConverterModel { Input = entity, DisplayAttribute = true }).Output);
+            Assert.Contains("   Name varchar(50) not null," + NL, Post((c, m) => c.ModelToTable(m), new ConverterModel { Input = entity }).Output);
         }
 
         [Fact]
@@ -74,15 +74,15 @@ namespace LORVAFEN.Web.Tests
         {
             string property = "{\n[Key]\npublic Guid Id { get; set; }\n}";
 
-            Assert.StartsWith("CREATE TABLE Orders" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "[Table(\"Orders\")]\npublic class Order\n" + property }).Output);
-            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "public class Order : EntityBase\n" + property }).Output);
-            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new CoverterModel { Input = "public class Order: EntityBase\n" + property }).Output);
+            Assert.StartsWith("CREATE TABLE Orders" + NL, Post((c, m) => c.ModelToTable(m), new ConverterModel { Input = "[Table(\"Orders\")]\npublic class Order\n" + property }).Output);
+            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new ConverterModel { Input = "public class Order : EntityBase\n" + property }).Output);
+            Assert.StartsWith("CREATE TABLE Order" + NL, Post((c, m) => c.ModelToTable(m), new ConverterModel { Input = "public class Order: EntityBase\n" + property }).Output);
         }
 
         [Fact]
         public void ModelToTableAsksForInputWhenEmpty()
         {
-            CoverterModel model = Post((c, m) => c.ModelToTable(m), new CoverterModel());
+            ConverterModel model = Post((c, m) => c.ModelToTable(m), new ConverterModel());
 
             Assert.Equal("Enter Class or Entity Model Properties", model.Message);
             Assert.Null(model.Output);

@@ -17,7 +17,7 @@ namespace LORVAFEN.Web.Controllers
         /// </summary>
         public ActionResult TableToModel()
         {
-            CoverterModel model = new CoverterModel();
+            ConverterModel model = new ConverterModel();
             model.RequiredAttribute = true;
             model.StringLengthAttribute = true;
             model.DisplayAttribute = true;
@@ -26,13 +26,13 @@ namespace LORVAFEN.Web.Controllers
         }
 
         [HttpPost]
-        public ActionResult TableToModel(CoverterModel model)
+        public ActionResult TableToModel(ConverterModel model)
         {
             // Input is required; on failure a fresh model is returned, so the pasted text and
             // flags are not echoed back.
             if (!ModelState.IsValid)
             {
-                return View(new CoverterModel());
+                return View(new ConverterModel());
             }
 
             model = this.GetModel(model);
@@ -41,7 +41,7 @@ namespace LORVAFEN.Web.Controllers
 
         public ActionResult ModelToTable()
         {
-            CoverterModel model = new CoverterModel();
+            ConverterModel model = new ConverterModel();
             model.RequiredAttribute = true;
             model.StringLengthAttribute = true;
             model.DisplayAttribute = true;
@@ -51,7 +51,7 @@ namespace LORVAFEN.Web.Controllers
 
         [HttpPost]
         [ValidateInput(false)]
-        public ActionResult ModelToTable(CoverterModel model)
+        public ActionResult ModelToTable(ConverterModel model)
         {
             // No ModelState check here; GetTable reports empty input through Message instead.
             model = this.GetTable(model);
@@ -102,7 +102,7 @@ namespace LORVAFEN.Web.Controllers
         /// <returns>
         /// The get table.
         /// </returns>
-        private CoverterModel GetTable(CoverterModel model)
+        private ConverterModel GetTable(ConverterModel model)
         {
             var outputlist = new List<string>();
             string data = "";
@@ -502,7 +502,7 @@ namespace LORVAFEN.Web.Controllers
         /// <returns>
         /// The get model.
         /// </returns>
-        private CoverterModel GetModel(CoverterModel model)
+        private ConverterModel GetModel(ConverterModel model)
         {
             string data = "";
             data = model.Input;

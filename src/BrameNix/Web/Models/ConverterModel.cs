@@ -9,7 +9,7 @@ namespace BrameNix.Web.Models
     /// Bound to both converter pages; the flags shape output and Output carries the generated text
     /// back to the same view.
     /// </summary>
-    public class CoverterModel
+    public class ConverterModel
     {
         [Display(Name = "Display Attribute")]
         public bool DisplayAttribute { get; set; }

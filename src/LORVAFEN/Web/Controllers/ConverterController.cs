@@ -124,20 +124,20 @@ namespace LORVAFEN.Web.Controllers
             int stringLength = 0;
 
             
-            string[] ss = data.Split('\n');
+            string[] lines = data.Split('\n');
             string lstr = "";
             string lstr1 = "";
             string tablename = "";
 
-            for (int i = 0; i < ss.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
                 try
                 {
                     // This result is overwritten by the next line, which starts again from the raw
                     // line, so a trailing "\r" is removed only by Trim.
-                    lstr = ss[i].Replace("\r", "").Trim();
+                    lstr = lines[i].Replace("\r", "").Trim();
 
-                    lstr = ss[i].Replace("\t", " ").Trim();
+                    lstr = lines[i].Replace("\t", " ").Trim();
                     // lstr1 has all whitespace removed so the marker searches below match "{ get;
                     // set; }" written with any spacing.
                     lstr1 = Regex.Replace(lstr, @"\s+", "").Trim();
@@ -178,16 +178,16 @@ namespace LORVAFEN.Web.Controllers
                         {
                             isStringLength = true;
                             string strlen = "";
-                            int iii = 0;
+                            int digitIndex = 0;
                             // The text after the marker starts with the length, e.g.
                             // "[StringLength(50,...)]" gives "50,...)]" and the digits read "50".
-                            string strvall = lstr1.Split(new string[] { "[StringLength(" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            string lengthText = lstr1.Split(new string[] { "[StringLength(" }, StringSplitOptions.RemoveEmptyEntries)[0];
                             while (true)
                             {
-                                if (strvall[iii] >= '0' && strvall[iii] <= '9')
+                                if (lengthText[digitIndex] >= '0' && lengthText[digitIndex] <= '9')
                                 {
-                                    strlen += strvall[iii].ToString();
-                                    iii++;
+                                    strlen += lengthText[digitIndex].ToString();
+                                    digitIndex++;
                                 }
                                 else
                                 {
@@ -213,14 +213,14 @@ namespace LORVAFEN.Web.Controllers
                         try
                         {
                             string strlen = "";
-                            int iii = 0;
-                            string strvall = lstr1.Split(new string[] { "[MaxLength(" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            int digitIndex = 0;
+                            string lengthText = lstr1.Split(new string[] { "[MaxLength(" }, StringSplitOptions.RemoveEmptyEntries)[0];
                             while (true)
                             {
-                                if (strvall[iii] >= '0' && strvall[iii] <= '9')
+                                if (lengthText[digitIndex] >= '0' && lengthText[digitIndex] <= '9')
                                 {
-                                    strlen += strvall[iii].ToString();
-                                    iii++;
+                                    strlen += lengthText[digitIndex].ToString();
+                                    digitIndex++;
                                 }
                                 else
                                 {
@@ -285,32 +285,32 @@ namespace LORVAFEN.Web.Controllers
 
                     if (nextIsProperty)
                     {
-                        string[] sv = new string[3];
+                        string[] words = new string[3];
                         // Splitting on spaces before "{" expects "modifier type name", e.g.
-                        // "public int Id" gives sv = public, int, Id.
-                        string[] sval = lstr.Split('{')[0].Trim().Split(' ');
+                        // "public int Id" gives words = public, int, Id.
+                        string[] tokens = lstr.Split('{')[0].Trim().Split(' ');
                         int k = 0;
-                        foreach (string s in sval)
+                        foreach (string s in tokens)
                         {
                             if (!string.IsNullOrEmpty(s.Trim()))
                             {
-                                // More than three words overflow sv; the outer catch then drops
-                                // the line silently.
-                                sv[k] = s.Trim();
+                                // More than three words overflow the array; the outer catch then
+                                // drops the line silently.
+                                words[k] = s.Trim();
                                 k += 1;
                             }
                         }
 
-                        string prt = sv[1].Trim().ToLower();
+                        string propertyType = words[1].Trim().ToLower();
                         int nindex = lstr.IndexOf("?");
                         // Value types are NOT NULL unless nullable with "?"; strings keep whatever
                         // [Required] set.
-                        if (prt != "string")
+                        if (propertyType != "string")
                         {
                             if (nindex >= 0)
                             {
                                 isRequired = false;
-                                prt = prt.Replace("?", "").Trim();
+                                propertyType = propertyType.Replace("?", "").Trim();
                             }
                             else
                             {
@@ -318,11 +318,11 @@ namespace LORVAFEN.Web.Controllers
                             }
                         }
 
-                        string col = sv[2].Trim();
+                        string col = words[2].Trim();
                         string typ = "";
                         // The type was lowered, so "Int64" and "int64" both match; unknown types
                         // leave typ empty and the column has no type.
-                        switch (prt)
+                        switch (propertyType)
                         {
                             case "string":
                                 typ = "nvarchar";
@@ -405,10 +405,10 @@ namespace LORVAFEN.Web.Controllers
                         }
 
 
-                        string temlstr = col + " " + typ;
+                        string definition = col + " " + typ;
                         if (isRequired)
                         {
-                            temlstr += " not null";
+                            definition += " not null";
                         }
 
                         if (isKey)
@@ -418,18 +418,18 @@ namespace LORVAFEN.Web.Controllers
                                 // An int key also gets IDENTITY(1,1).
                                 if (typ == "int")
                                 {
-                                    temlstr += " IDENTITY(1,1) PRIMARY KEY";
+                                    definition += " IDENTITY(1,1) PRIMARY KEY";
                                 }
                                 else
                                 {
-                                    temlstr += " PRIMARY KEY";
+                                    definition += " PRIMARY KEY";
                                 }
 
                                 isKeyAdded = true;
                             }
                         }
 
-                        outputlist.Add(temlstr);
+                        outputlist.Add(definition);
                         // isKey is not reset here, so once set, later int properties also see it;
                         // isKeyAdded stops a second PRIMARY KEY.
                         nextIsProperty = false;
@@ -480,10 +480,10 @@ namespace LORVAFEN.Web.Controllers
                     final = "CREATE TABLE " + tablename.Trim() + Environment.NewLine + "( " + Environment.NewLine;
                 }
 
-                foreach (string i in outputlist)
+                foreach (string definition in outputlist)
                 {
                     // Every column, the last included, gets a trailing comma.
-                    final = final + "   " + i + "," + Environment.NewLine;
+                    final = final + "   " + definition + "," + Environment.NewLine;
                 }
                 final = final + ")";
             }
@@ -516,13 +516,13 @@ namespace LORVAFEN.Web.Controllers
             string txt = "";
             try
             {
-                foreach (string cs in split)
+                foreach (string row in split)
                 {
-                    if (!string.IsNullOrEmpty(cs))
+                    if (!string.IsNullOrEmpty(row))
                     {
                         // Each row needs at least three tab-separated cells; a shorter row, such
                         // as a blank line, is skipped.
-                        string[] words = cs.Split('\t');
+                        string[] words = row.Split('\t');
                         if (words.Length < 3)
                         {
                             continue;
@@ -532,19 +532,19 @@ namespace LORVAFEN.Web.Controllers
                         string word = words[1];
                         if (!string.IsNullOrEmpty(word))
                         {
-                            string st = word;
+                            string sqlType = word;
                             try
                             {
                                 // "nvarchar(50)" gives "nvarchar"; the bracketed length is read
                                 // again further down.
-                                st = word.Split('(')[0];
+                                sqlType = word.Split('(')[0];
                             }
                             catch
                             {
                             }
 
                             string type = "";
-                            switch (st)
+                            switch (sqlType)
                             {
                                 case "bigint":
                                     type = "Int64";
@@ -651,9 +651,9 @@ namespace LORVAFEN.Web.Controllers
                                         {
                                             // "nvarchar(50)" gives 50; "(max)" or no length fails
                                             // Parse and the attribute is left out.
-                                            int leng = int.Parse(word.Split('(')[1].Split(')')[0]);
-                                            string sring = "[StringLength(" + leng.ToString() + ", ErrorMessage = \"Maximum length is {1}\")]";
-                                            outdata = outdata + sring + Environment.NewLine;
+                                            int length = int.Parse(word.Split('(')[1].Split(')')[0]);
+                                            string attribute = "[StringLength(" + length.ToString() + ", ErrorMessage = \"Maximum length is {1}\")]";
+                                            outdata = outdata + attribute + Environment.NewLine;
                                         }
                                         catch
                                         {
@@ -689,9 +689,9 @@ namespace LORVAFEN.Web.Controllers
                                     {
                                         if (model.StringLengthAttribute)
                                         {
-                                            int leng = int.Parse(word.Split('(')[1].Split(')')[0]);
-                                            string sring = "[StringLength(" + leng.ToString() + ", ErrorMessage = \"Maximum length is {1}\")]";
-                                            outdata = outdata + sring + Environment.NewLine;
+                                            int length = int.Parse(word.Split('(')[1].Split(')')[0]);
+                                            string attribute = "[StringLength(" + length.ToString() + ", ErrorMessage = \"Maximum length is {1}\")]";
+                                            outdata = outdata + attribute + Environment.NewLine;
                                         }
                                     }
                                     catch

@@ -105,8 +105,7 @@ namespace LORVAFEN.Web.Controllers
         private ConverterModel GetTable(ConverterModel model)
         {
             var outputlist = new List<string>();
-            string data = "";
-            data = model.Input;
+            string data = model.Input;
             if (string.IsNullOrEmpty(data))
             {
                 model.Message = "Enter Class or Entity Model Properties";
@@ -504,8 +503,7 @@ namespace LORVAFEN.Web.Controllers
         /// </returns>
         private ConverterModel GetModel(ConverterModel model)
         {
-            string data = "";
-            data = model.Input;
+            string data = model.Input;
             if (string.IsNullOrEmpty(data))
             {
                 return null;
@@ -620,8 +618,7 @@ namespace LORVAFEN.Web.Controllers
                             if (words[2] == "Unchecked\r" || words[2] == "Unchecked")
                             {
                                 // required
-                                string name = "";
-                                name = words[0].Trim();
+                                string name = words[0].Trim();
                                 name = this.AddSpacesToSentence(name);
                                 if (model.DisplayAttribute)
                                 {

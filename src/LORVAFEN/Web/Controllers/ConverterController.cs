@@ -704,10 +704,6 @@ namespace LORVAFEN.Web.Controllers
                                     outdata += Environment.NewLine;
                                 }
                             }
-
-                            // txt is cleared after each emitted row, so the next row starts fresh
-                            // with "public ".
-                            txt = "";
                         }
                     }
                 }
